@@ -78,6 +78,11 @@ using ZENVOBEX.Engine.MouseManager;
 
 				public void Dispose()
 				{
+					if(c_pGamePhase != null)
+						c_pGamePhase.Unload();
+					c_pGamePhase = null;
+					CResourceGroup.Instance.Release();
+					c_pForm.Dispose();
 					GC.SuppressFinalize(this);
 				}
 			}

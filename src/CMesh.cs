@@ -31,7 +31,7 @@ namespace ZENVOBEX
 
 				private unsafe void BaseCreate(uint iLength, uint dwUsage, uint dwFvf, int pool)
 				{
-					NOGC			= (CMesh.__NOGC*)Marshal.AllocHGlobal(4);
+					NOGC			= (CMesh.__NOGC*)Marshal.AllocHGlobal(sizeof(CMesh.__NOGC));
 					// The creation parameters are stored before CreateMesh so the mesh can later
 					// be rebuilt with the same values.
 					c_iLength		= iLength;
@@ -88,7 +88,7 @@ namespace ZENVOBEX
 
                 protected new void Dispose()
                 {
-                    GC.SuppressFinalize(this);
+                    base.Dispose();
                 }
             }
         }

@@ -38,8 +38,15 @@ namespace ZENVOBEX
             {
             }
 
+            /// <summary>
+            /// Frees the resource through Delete.
+            /// </summary>
             public void Dispose()
             {
+                Delete();
+                // Taken out of its group, so that the group does not free it again.
+                if(c_pParent != null)
+                    c_pParent.RemoveMe(this);
                 GC.SuppressFinalize(this);
             }
         }

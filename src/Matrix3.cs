@@ -72,9 +72,9 @@ namespace ZENVOBEX
                     Vector3 col1 = new Vector3(rhs.xy, rhs.yy, rhs.zy);
                     Vector3 col2 = new Vector3(rhs.xz, rhs.yz, rhs.zz);
 
-                    return new Matrix3(Vector3.op_Multiply(ref row0, ref col0), Vector3.op_Multiply(ref row0, ref col1), Vector3.op_Multiply(ref row0, ref col2),
-                                       Vector3.op_Multiply(ref row1, ref col0), Vector3.op_Multiply(ref row1, ref col1), Vector3.op_Multiply(ref row1, ref col2),
-                                       Vector3.op_Multiply(ref row2, ref col0), Vector3.op_Multiply(ref row2, ref col1), Vector3.op_Multiply(ref row2, ref col2));
+                    return new Matrix3(row0 * col0, row0 * col1, row0 * col2,
+                                       row1 * col0, row1 * col1, row1 * col2,
+                                       row2 * col0, row2 * col1, row2 * col2);
                 }
                 #endregion
 

@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using ZENVOBEX.Engine.JMenu;
 using ZENVOBEX.Engine.Mesh;
 using ZENVOBEX.Engine.Resource;
-using ZENVOBEX.Engine.JText;
 using ZENVOBEX.Engine.MouseManager;
 using ZENVOBEX.Engine.KeyManager;
-using ZENVOBEX.Engine.Graphics;
 using ZENVOBEX.Engine.Objects;
 
 namespace ZENVOBEX.Engine.EditorPhase
@@ -191,6 +189,8 @@ namespace ZENVOBEX.Engine.EditorPhase
 
 		public override void Unload()
         {
+            c_pResourceGroup.Release();
+            c_pEditString = null;
         }
     }
 }

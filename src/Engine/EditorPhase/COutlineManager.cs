@@ -4,6 +4,8 @@ using System.IO;
 using ZENVOBEX.Engine;
 using ZENVOBEX.Engine.Resource;
 using ZENVOBEX.Engine.Math;
+using ZENVOBEX.Engine.DirectX;
+using ZENVOBEX.Engine.JVertexFormats;
 
 
 namespace ZENVOBEX.Engine.EditorPhase
@@ -13,7 +15,31 @@ namespace ZENVOBEX.Engine.EditorPhase
 	/// </summary>
 	class COutlineManager : CResource
 	{
+		/// <param name="iBuffersize">Vertices in the render mesh</param>
+		/// <param name="iBatchsize">Triangles drawn at once, three vertices each, within the mesh</param>
+		public COutlineManager(CResourceGroup pParent, int iBuffersize, int iBatchsize) : base(pParent)
+		{
+			this.c_iBuffersize = iBuffersize;
+			this.c_iBatchsize = iBatchsize;
+			this.c_pOutlines = new ArrayList();
+			this.c_pRendermesh = new CMesh(pParent, (uint)iBuffersize * PositionColorTexture.Size, D3D9.D3DUSAGE_DYNAMIC | D3D9.D3DUSAGE_WRITEONLY, PositionColorTexture.Format, D3D9.D3DPOOL_DEFAULT);
+		}
+
 		#region Manage outlines
+
+		/// <summary>
+		/// The first selected outline, or null.
+		/// </summary>
+		public COutline Selected
+		{
+			get
+			{
+				for(int i=0;i<this.c_pOutlines.Count;i++)
+					if(((COutline)this.c_pOutlines[i]).IsSelected)
+						return (COutline)this.c_pOutlines[i];
+				return null;
+			}
+		}
 
 		public void AddOutline(COutline pOutline)
 		{
@@ -125,6 +151,73 @@ namespace ZENVOBEX.Engine.EditorPhase
 		}
 		#endregion
 
+		#region Rendering
+
+		/// <summary>
+		/// Draws every outline in level coordinates: its triangles (red when deadly), its inset
+		/// darker over them, and its points; the selected outline is drawn yellow.
+		/// </summary>
+		public unsafe void Render(float fPointSize)
+		{
+			RGBA vGround = PositionColorTexture.Colour(60, 160, 60, 255);
+			RGBA vDeadly = PositionColorTexture.Colour(200, 40, 40, 255);
+			RGBA vSelected = PositionColorTexture.Colour(230, 210, 40, 255);
+			RGBA vInset = PositionColorTexture.Colour(0, 0, 0, 90);
+			RGBA vPoint = PositionColorTexture.Colour(255, 255, 255, 255);
+
+			CDirect3d.Instance.SetWorld(0.0f, 0.0f, 0.0f, 1.0f, 1.0f, 0.0f);
+			CDirect3d.Instance.Device->SetTexture(0, null);
+			this.c_pRendermesh.SetBuffer(PositionColorTexture.Size);
+			this.c_iBatchCount = 0;
+			this.c_pBatch = (PositionColorTexture*)this.c_pRendermesh.Lock();
+
+			for(int i=0;i<this.c_pOutlines.Count;i++)
+			{
+				COutline pOutline = (COutline)this.c_pOutlines[i];
+				RGBA vColour = pOutline.IsSelected ? vSelected : (pOutline.Flag == 2 ? vDeadly : vGround);
+				int iPoint;
+				for(iPoint=0;iPoint+2<pOutline.TriCount;iPoint+=3)
+					this.AddTriangle(pOutline, pOutline.GetTriPoint(iPoint), pOutline.GetTriPoint(iPoint + 1), pOutline.GetTriPoint(iPoint + 2), vColour);
+				for(iPoint=0;iPoint+2<pOutline.TriCount;iPoint+=3)
+					this.AddTriangle(pOutline, pOutline.GetInsetTriPoint(iPoint), pOutline.GetInsetTriPoint(iPoint + 1), pOutline.GetInsetTriPoint(iPoint + 2), vInset);
+				for(iPoint=0;iPoint<pOutline.Count;iPoint++)
+				{
+					CPoint pPoint = pOutline.GetPoint(iPoint);
+					CPoint pA = new CPoint(pPoint.X - fPointSize, pPoint.Y - fPointSize);
+					CPoint pB = new CPoint(pPoint.X + fPointSize, pPoint.Y + fPointSize);
+					this.AddTriangle(pOutline, pA, new CPoint(pA.X, pB.Y), pB, vPoint);
+					this.AddTriangle(pOutline, pA, pB, new CPoint(pB.X, pA.Y), vPoint);
+				}
+			}
+			this.Flush(false);
+		}
+
+		/// <summary>
+		/// Adds a triangle of an outline's local points to the batch, drawing the batch when it
+		/// is full.
+		/// </summary>
+		private unsafe void AddTriangle(COutline pOutline, CPoint pA, CPoint pB, CPoint pC, RGBA vColour)
+		{
+			this.c_pBatch[0] = new PositionColorTexture(pOutline.X + pA.X, pOutline.Y + pA.Y, 0.0f, vColour, 0.0f, 0.0f);
+			this.c_pBatch[1] = new PositionColorTexture(pOutline.X + pB.X, pOutline.Y + pB.Y, 0.0f, vColour, 0.0f, 0.0f);
+			this.c_pBatch[2] = new PositionColorTexture(pOutline.X + pC.X, pOutline.Y + pC.Y, 0.0f, vColour, 0.0f, 0.0f);
+			this.c_pBatch += 3;
+			if(++this.c_iBatchCount == this.c_iBatchsize)
+				this.Flush(true);
+		}
+
+		private unsafe void Flush(bool bMore)
+		{
+			this.c_pRendermesh.Unlock();
+			if(this.c_iBatchCount > 0)
+				this.c_pRendermesh.Draw(D3D9.D3DPT_TRIANGLELIST, 0, (uint)this.c_iBatchCount);
+			this.c_iBatchCount = 0;
+			if(bMore)
+				this.c_pBatch = (PositionColorTexture*)this.c_pRendermesh.Lock();
+		}
+
+		#endregion
+
 		#region File Input&Output
 		public void ReadFromFile(BinaryReader pReader)
 		{
@@ -149,6 +242,8 @@ namespace ZENVOBEX.Engine.EditorPhase
 		private ArrayList c_pOutlines;
 		private int c_iBuffersize;
 		private int c_iBatchsize;
+		private unsafe PositionColorTexture* c_pBatch;
+		private int c_iBatchCount;
 		#endregion
 	}
 }

@@ -1,4 +1,7 @@
 using System.Text;
+using System.Windows.Forms;
+
+using ZENVOBEX.Engine.KeyManager;
 
 namespace ZENVOBEX.Engine.JMenu
 {
@@ -9,5 +12,70 @@ namespace ZENVOBEX.Engine.JMenu
 	{
 		StringBuilder c_pValue;
 		int c_iEditPosition;
+		CMenuTextbar c_pTextbar;
+
+		/// <summary>
+		/// Types into the textbar's live value, with the caret at its end.
+		/// </summary>
+		public CEditString(CMenuTextbar Textbar)
+		{
+			c_pTextbar = Textbar;
+			c_pValue = Textbar.RealValue;
+			c_iEditPosition = c_pValue.Length;
+			c_pTextbar.Caret = c_iEditPosition;
+		}
+
+		/// <summary>
+		/// Takes this frame's typed characters and editing keys; returns false once Enter has
+		/// ended the typing.
+		/// </summary>
+		public bool Update()
+		{
+			CKeyManager Keyboard = CKeyManager.Instance;
+
+			foreach (char Typed in Keyboard.Typed)
+			{
+				c_pValue.Insert(c_iEditPosition, Typed);
+				c_iEditPosition++;
+			}
+			if (Keyboard.GetKey(Keys.Back).GoingDown && c_iEditPosition > 0)
+			{
+				c_iEditPosition--;
+				c_pValue.Remove(c_iEditPosition, 1);
+			}
+			if (Keyboard.GetKey(Keys.Delete).GoingDown && c_iEditPosition < c_pValue.Length)
+			{
+				c_pValue.Remove(c_iEditPosition, 1);
+			}
+			if (Keyboard.GetKey(Keys.Left).GoingDown && c_iEditPosition > 0)
+			{
+				c_iEditPosition--;
+			}
+			if (Keyboard.GetKey(Keys.Right).GoingDown && c_iEditPosition < c_pValue.Length)
+			{
+				c_iEditPosition++;
+			}
+			c_pTextbar.Caret = c_iEditPosition;
+
+			if (Keyboard.GetKey(Keys.Enter).GoingDown)
+			{
+				End();
+				return false;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Ends the typing.
+		/// </summary>
+		public void End()
+		{
+			c_pTextbar.Caret = -1;
+		}
+
+		public CMenuTextbar Textbar
+		{
+			get { return c_pTextbar; }
+		}
 	}
 }

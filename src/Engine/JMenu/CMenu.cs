@@ -3,12 +3,15 @@ using System.Collections.Generic;
 
 using System.Drawing;
 
+using ZENVOBEX.Engine.DirectX;
+using ZENVOBEX.Engine.JVertexFormats;
+
 namespace ZENVOBEX.Engine.JMenu
 {
     /// <summary>
     /// Generic Menu
     /// </summary>
-    class CMenu : ZENVOBEX.Engine.Resource.CResource
+    class CMenu : ZENVOBEX.Engine.CResource
     {
 
         #region MEMBERS
@@ -51,7 +54,146 @@ namespace ZENVOBEX.Engine.JMenu
         #endregion
 
 
+        #region CONSTRUCTORS
+
+        /// <summary>
+        /// A hidden menu in the rectangle with the left-bottom corner (X, Y); Scale is the height
+        /// of its title bar and rows.
+        /// </summary>
+        public unsafe CMenu(ZENVOBEX.Engine.CResourceGroup Parent, string Title, float X, float Y, float Width, float Height, float Scale) : base(Parent)
+        {
+            c_pTitle = Title;
+            c_fX = X;
+            c_fY = Y + Height;
+            c_fWidth = Width;
+            c_fHeight = Height;
+            c_fScale = Scale;
+            c_fBorder = Scale / 7.0f;
+            c_pItems = new System.Collections.ArrayList();
+            c_bNeedReval = true;
+
+            c_pFrontTexture = ZENVOBEX.Engine.Resource.CTexture.getTexture("textures/menufront.png", Parent);
+            c_pBackTexture = ZENVOBEX.Engine.Resource.CTexture.getTexture("textures/menuback.png", Parent);
+            c_pFontTexture = ZENVOBEX.Engine.Resource.CTexture.getTexture("textures/font.png", Parent);
+            if (g_pTextwriter == null)
+            {
+                g_pTextwriter = new ZENVOBEX.Engine.Resource.CTextwriter(Parent, 4000);
+            }
+
+            //Unit squares below the origin, scaled and moved into place when drawn
+            c_iSV_Button = 0;
+            c_iSV_DarkButton = 6;
+            c_iSV_ScrollButton = 12;
+            c_iSV_Seperator = 18;
+            c_iFacecount = 8;
+            c_pMesh = new ZENVOBEX.Engine.Resource.CMesh(Parent, (uint)c_iFacecount * 3 * PositionColorTexture.Size, D3D9.D3DUSAGE_WRITEONLY, PositionColorTexture.Format, D3D9.D3DPOOL_MANAGED);
+            PositionColorTexture* pVertex = (PositionColorTexture*)c_pMesh.Lock();
+            pVertex = PositionColorTexture.Quad(pVertex, 0, -1, 1, 1, 0, PositionColorTexture.Colour(255, 255, 255, 230), 0, 0, 1, 1);
+            pVertex = PositionColorTexture.Quad(pVertex, 0, -1, 1, 1, 0, PositionColorTexture.Colour(90, 90, 90, 230), 0, 0, 1, 1);
+            pVertex = PositionColorTexture.Quad(pVertex, 0, -1, 1, 1, 0, PositionColorTexture.Colour(140, 170, 255, 255), 0, 0, 1, 1);
+            PositionColorTexture.Quad(pVertex, 0, -1, 1, 1, 0, PositionColorTexture.Colour(40, 40, 40, 255), 0, 0, 1, 1);
+            c_pMesh.Unlock();
+        }
+
+        #endregion
+
+
         #region FUNCTIONS
+
+        #region RENDERING
+
+        /// <summary>
+        /// Draws one of the mesh's squares over a rectangle given from its top-left corner, in
+        /// menu coordinates.
+        /// </summary>
+        void DrawSquare(ZENVOBEX.Engine.Resource.CTexture Texture, int StartVertex, float X, float Y, float Width, float Height)
+        {
+            CDirect3d.Instance.SetWorld(c_fX + X, c_fY + Y, 0, Width, Height, 0);
+            Texture.Set(0);
+            c_pMesh.SetBuffer(PositionColorTexture.Size);
+            c_pMesh.Draw(D3D9.D3DPT_TRIANGLELIST, (uint)StartVertex, 2);
+        }
+
+        /// <summary>
+        /// Draws a visible menu: back, title bar with its title and close box, and its items. A
+        /// menu that is not Light (it lies below a stalling menu) is drawn dark.
+        /// </summary>
+        public void Render(bool Light)
+        {
+            if (!c_bVisible)
+            {
+                return;
+            }
+            if (c_bNeedReval)
+            {
+                Reval();
+            }
+
+            int Square = Light ? c_iSV_Button : c_iSV_DarkButton;
+            float Glyph = ZENVOBEX.Engine.Resource.CTextwriter.GlyphWidth(c_fScale);
+
+            //Back, Title Bar And Close Box
+            DrawSquare(c_pBackTexture, Square, 0, 0, c_fWidth, c_fHeight);
+            DrawSquare(c_pFrontTexture, Square, 0, 0, c_fWidth, c_fScale);
+            DrawSquare(c_pFrontTexture, c_iSV_ScrollButton, c_fWidth - c_fScale, 0, c_fScale, c_fScale);
+            g_pTextwriter.RenderText(c_pTitle, c_fX + c_fBorder, c_fY, c_fWidth - c_fScale - c_fBorder * 2, 0, c_fScale);
+
+            for (int i = 0; i < c_pItems.Count; i++)
+            {
+                CMenuItem item = (CMenuItem)c_pItems[i];
+                RectangleF b = item.Bounds;
+
+                switch (item.Type)
+                {
+                    //Button
+                    case 0:
+                        DrawSquare(c_pFrontTexture, Square, b.X, b.Y, b.Width, -b.Height);
+                        g_pTextwriter.RenderText(((CMenuButton)item).Title, c_fX + b.X, c_fY + b.Y, b.Width, 0, c_fScale, true);
+                        break;
+
+                    //Blank Space
+                    case 1:
+                        DrawSquare(c_pFrontTexture, c_iSV_Seperator, b.X, b.Y - c_fBorder * 0.5f, c_fWidth - c_fBorder * 4, c_fBorder * 0.25f);
+                        break;
+
+                    //Textbar: title on the left, the value's box to the right edge
+                    case 2:
+                        {
+                            CMenuTextbar bar = (CMenuTextbar)item;
+                            float BoxWidth = c_fWidth - c_fBorder * 2 - b.X;
+                            float TextWidth = bar.Value.Length * Glyph;
+                            float Offset = System.Math.Max(0, TextWidth - BoxWidth + Glyph);
+                            g_pTextwriter.RenderText(bar.Title, c_fX + c_fBorder * 2, c_fY + b.Y, b.X - c_fBorder * 2, 0, c_fScale);
+                            DrawSquare(c_pFrontTexture, Square, b.X, b.Y, BoxWidth, -b.Height);
+                            g_pTextwriter.RenderText(bar.Value, c_fX + b.X, c_fY + b.Y, BoxWidth, Offset, c_fScale);
+                            if (bar.Caret >= 0)
+                            {
+                                DrawSquare(c_pFrontTexture, c_iSV_Seperator, b.X + bar.Caret * Glyph - Offset, b.Y, c_fBorder * 0.3f, c_fScale);
+                            }
+                            break;
+                        }
+
+                    //List: its visible rows from Scroll, the chosen one marked, and the scroll buttons
+                    case 3:
+                        {
+                            CMenuList list = (CMenuList)item;
+                            for (int row = 0; row < list.Count; row++)
+                            {
+                                if (list.Scroll + row == list.Choice)
+                                {
+                                    DrawSquare(c_pFrontTexture, c_iSV_ScrollButton, b.X, b.Y - row * c_fScale, b.Width - c_fScale - c_fBorder, c_fScale);
+                                }
+                                g_pTextwriter.RenderText(list.Files[list.Scroll + row], c_fX + b.X, c_fY + b.Y - row * c_fScale, b.Width - c_fScale - c_fBorder, 0, c_fScale);
+                            }
+                            DrawSquare(c_pFrontTexture, c_iSV_ScrollButton, b.Right - c_fScale, b.Y, c_fScale, c_fScale);
+                            DrawSquare(c_pFrontTexture, c_iSV_ScrollButton, b.Right - c_fScale, b.Y - c_fScale, c_fScale, c_fScale);
+                            break;
+                        }
+                }
+            }
+        }
+
+        #endregion
 
         #region MENU MANAGEMENT
 
@@ -319,6 +461,14 @@ namespace ZENVOBEX.Engine.JMenu
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Whether a visible menu covers a screen position.
+        /// </summary>
+        public bool Contains(float X, float Y)
+        {
+            return c_bVisible && X >= c_fX && X <= c_fX + c_fWidth && Y <= c_fY && Y >= c_fY - c_fHeight;
         }
 
         /// <summary>

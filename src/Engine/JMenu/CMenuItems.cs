@@ -171,6 +171,7 @@ namespace ZENVOBEX.Engine.JMenu
 
         string c_pTitle;
         StringBuilder c_pValue;
+        int c_iCaret = -1;
 
 
         #endregion
@@ -220,6 +221,22 @@ namespace ZENVOBEX.Engine.JMenu
             get
             {
                 return c_pValue.ToString();
+            }
+        }
+
+        /// <summary>
+        /// The caret's place while the value is typed into, -1 otherwise.
+        /// </summary>
+        public int Caret
+        {
+            get
+            {
+                return c_iCaret;
+            }
+
+            set
+            {
+                c_iCaret = value;
             }
         }
 

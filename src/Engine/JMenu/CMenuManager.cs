@@ -41,6 +41,21 @@ namespace ZENVOBEX.Engine.JMenu
             Input.Visible = true;
         }
 
+        /// <summary>
+        /// Whether any visible menu covers a screen position.
+        /// </summary>
+        public bool Contains(float X, float Y)
+        {
+            for (int i = 0; i < c_pMenus.Count; i++)
+            {
+                if (((CMenu)c_pMenus[i]).Contains(X, Y))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public void Render()
         {
             int i;

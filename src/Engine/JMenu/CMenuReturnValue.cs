@@ -33,6 +33,13 @@ namespace ZENVOBEX.Engine.JMenu
             Value = _Value;
         }
         /// <summary>
+        /// A button's event name alone.
+        /// </summary>
+        /// <param name="_Name">Name</param>
+        public CMenuReturnValue(string _Name) : this(_Name, null)
+        {
+        }
+        /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="_Name">Name</param>

@@ -1,10 +1,12 @@
+using System.IO;
+
+using ZENVOBEX.Engine.DirectX;
+using ZENVOBEX.Engine.EditorPhase;
+using ZENVOBEX.Engine.PlayLevel;
 using ZENVOBEX.Engine.JMenu;
 using ZENVOBEX.Engine.MouseManager;
 using ZENVOBEX.Engine.KeyManager;
 using ZENVOBEX.Engine.Resource;
-using ZENVOBEX.Engine.JFont;
-using ZENVOBEX.Engine.JText;
-using ZENVOBEX.Engine.Graphics;
 
 namespace ZENVOBEX.Engine.MainMenuPhase
 {
@@ -106,11 +108,89 @@ namespace ZENVOBEX.Engine.MainMenuPhase
 		CMouseManager c_pMouseManager;
 		CCursor c_pCursor;
 
+		/// <summary>
+		/// The mouse over the menus' screen space, the cursor, and the level lists read again.
+		/// </summary>
+		public override void Load()
+		{
+			c_pMouseManager = CEngine.Instance.MouseManager;
+			c_pMouseManager.Speed = 1.0F / 300.0F;
+			c_pMouseManager.LeftBound = -4.0F / 3.0F;
+			c_pMouseManager.RightBound = 4.0F / 3.0F;
+			c_pMouseManager.TopBound = 1.0F;
+			c_pMouseManager.BottomBound = -1.0F;
+			c_pCursor = new CCursor(c_pResourceGroup);
+			c_pList1.RefreshFiles();
+			c_pList2.RefreshFiles();
+			c_pMenus.MakeOnly(c_pMainMenu);
+		}
+
+		public override CPhaseReturnData Run(float fTimeDiff)
+		{
+			// The button's edges are read once a frame.
+			int iClick = c_pMouseManager.LeftButton;
+			CMenuReturnValue pReturn = c_pMenus.Update(iClick, c_pMouseManager.MouseX, c_pMouseManager.MouseY);
+
+			// Enter or a click elsewhere ends the typing.
+			if(c_pEditString != null && (!c_pEditString.Update() || (iClick == 3 && (pReturn == null || pReturn.Item != c_pEditString.Textbar))))
+			{
+				c_pEditString.End();
+				c_pEditString = null;
+			}
+
+			if(pReturn != null && pReturn.Item is CMenuTextbar && c_pEditString == null)
+				c_pEditString = new CEditString((CMenuTextbar)pReturn.Item);
+			else if(pReturn != null && pReturn.Name != null)
+			{
+				switch(pReturn.Name)
+				{
+					case "Play":
+						c_pPlayMenu.Visible = true;
+						break;
+					case "Edit":
+						c_pEditorMenu.Visible = true;
+						break;
+					case "New":
+						c_pNewMenu.Visible = true;
+						break;
+					case "Exit":
+						return null;
+					case "CreateLevel":
+						if(c_pNewLevelTextbar.Value.Length == 0)
+							break;
+						File.Create("levels/" + c_pNewLevelTextbar.Value).Close();
+						CEditor.Instance.EditLevel = c_pNewLevelTextbar.Value;
+						return new CPhaseReturnData(CEditor.Instance);
+					case "ChooseEdit":
+						if(c_pList1.Choice >= c_pList1.Files.Length)
+							break;
+						CEditor.Instance.EditLevel = c_pList1.ChoiceName;
+						return new CPhaseReturnData(CEditor.Instance);
+					case "ChoosePlay":
+						if(c_pList2.Choice >= c_pList2.Files.Length)
+							break;
+						CPlayLevelPhase.Instance.StartLevel = c_pList2.ChoiceName;
+						return new CPhaseReturnData(CPlayLevelPhase.Instance);
+				}
+			}
+
+			CDirect3d.Instance.BeginFrame(0x00203048);
+			CDirect3d.Instance.SetScreenView();
+			c_pMenus.Render();
+			c_pCursor.Render(c_pMouseManager.MouseX, c_pMouseManager.MouseY);
+			CDirect3d.Instance.EndFrame();
+			return new CPhaseReturnData(this);
+		}
+
 		public override void Restore()
 		{
 		}
 		public override void Unload()
         {
+			if(c_pEditString != null)
+				c_pEditString.End();
+			c_pEditString = null;
+			c_pCursor.Dispose();
         }
 
     }

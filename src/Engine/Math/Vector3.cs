@@ -34,6 +34,17 @@ namespace ZENVOBEX.Engine.Math
             this.z = z;
         }
 
+        /// <summary>
+        /// Copies a Vector3
+        /// </summary>
+        /// <param name="Other">Vector to copy</param>
+        public Vector3(Vector3 Other)
+        {
+            x = Other.x;
+            y = Other.y;
+            z = Other.z;
+        }
+
         #endregion
 
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections;
 
 using ZENVOBEX.Engine.Math;
+using ZENVOBEX.Util.XML;
 
 namespace ZENVOBEX.Engine.Mesh
 {
@@ -18,6 +19,39 @@ namespace ZENVOBEX.Engine.Mesh
 		private CGameMesh[] c_pMeshes;
 
 		private ArrayList 	c_pPlacedMeshes;
+
+		/// <summary>
+		/// Reads the mesh list: one entry per mesh, with its name, texture, vertices and faces.
+		/// </summary>
+		private CMeshManager()
+		{
+			FileNode pList;
+			using (System.Xml.XmlTextReader pReader = new System.Xml.XmlTextReader("meshes.xml"))
+			{
+				pReader.MoveToContent();
+				pList = new FileNode(pReader);
+			}
+
+			c_pNames = new string[pList.ChildCount];
+			c_pMeshes = new CGameMesh[pList.ChildCount];
+			for (int c = 0; c < pList.ChildCount; c++)
+			{
+				c_pNames[c] = pList.GetNode(c).GetAttributeValue("name");
+				c_pMeshes[c] = new CGameMesh(CResourceGroup.Instance, pList.GetNode(c));
+			}
+			c_pPlacedMeshes = new ArrayList();
+		}
+
+		///<summary>
+		///Draws every placed mesh
+		///</summary>
+		public void Render()
+		{
+			for (int c = 0; c < c_pPlacedMeshes.Count; c++)
+			{
+				((CPlacedMesh)c_pPlacedMeshes[c]).Render();
+			}
+		}
 
 		public static CMeshManager Instance
 		{

@@ -53,5 +53,10 @@ namespace ZENVOBEX.Engine.Mesh
 			c_fX = fX;
 			c_fY = fY;
 		}
+
+		public void Render()
+		{
+			c_pType.Render(c_fX, c_fY, c_fZ, c_fR);
+		}
 	}
 }

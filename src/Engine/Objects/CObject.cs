@@ -35,6 +35,23 @@ namespace ZENVOBEX.Engine.Objects
             c_fY = y;
         }
 
+        /// <summary>
+        /// The number in a property textbar, in the format getMenu writes; text that is not a
+        /// number gives the old value back.
+        /// </summary>
+        protected static float ReadTextbar(JMenu.CMenu Menu, int Item, float Old)
+        {
+            System.Globalization.NumberFormatInfo nf = new System.Globalization.NumberFormatInfo();
+            nf.CurrencyDecimalSeparator = ",";
+
+            float Value;
+            if (float.TryParse(((JMenu.CMenuTextbar)Menu.GetItem(Item)).Value, System.Globalization.NumberStyles.Float, nf, out Value))
+            {
+                return Value;
+            }
+            return Old;
+        }
+
         #endregion
 
 

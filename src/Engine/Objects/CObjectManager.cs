@@ -1,13 +1,15 @@
 using System;
 using System.Collections.Generic;
 using ZENVOBEX.Engine.Resource;
+using ZENVOBEX.Engine.DirectX;
+using ZENVOBEX.Engine.JVertexFormats;
 
 namespace ZENVOBEX.Engine.Objects
 {
     /// <summary>
     /// Generic Object Manager
     /// </summary>
-    class CObjectManager : Engine.Resource.CResource
+    class CObjectManager : Engine.CResource
     {
 
         #region MEMBERS
@@ -36,7 +38,56 @@ namespace ZENVOBEX.Engine.Objects
         #endregion
 
 
+        #region CONSTRUCTORS
+
+        /// <summary>
+        /// No objects yet; their icons are drawn from one square mesh.
+        /// </summary>
+        public unsafe CObjectManager(CResourceGroup Parent) : base(Parent)
+        {
+            c_pResourceGroup = Parent;
+            c_pObjects = new System.Collections.ArrayList();
+
+            c_pStartTexture = CTexture.getTexture("textures/start.png", Parent);
+            c_pSaveTexture = CTexture.getTexture("textures/save.png", Parent);
+            c_pOmniGravTexture = CTexture.getTexture("textures/gravity.png", Parent);
+
+            //A 2 by 2 square round the object, the size GetByLocation picks
+            c_pIconMesh = new CMesh(Parent, 6 * PositionColorTexture.Size, D3D9.D3DUSAGE_WRITEONLY, PositionColorTexture.Format, D3D9.D3DPOOL_MANAGED);
+            PositionColorTexture.Quad((PositionColorTexture*)c_pIconMesh.Lock(), -1, -1, 2, 2, 0, PositionColorTexture.Colour(255, 255, 255, 255), 0, 0, 1, 1);
+            c_pIconMesh.Unlock();
+        }
+
+        #endregion
+
+
         #region FUNCTIONS
+
+        /// <summary>
+        /// Draws each object's icon at its place on the level plane.
+        /// </summary>
+        public void Render()
+        {
+            for (int i = 0; i < c_pObjects.Count; i++)
+            {
+                CObject Obj = (CObject)c_pObjects[i];
+                if (Obj.Name.Equals(c_pObjectList[0]))
+                {
+                    c_pStartTexture.Set(0);
+                }
+                else if (Obj.Name.Equals(c_pObjectList[1]))
+                {
+                    c_pSaveTexture.Set(0);
+                }
+                else
+                {
+                    c_pOmniGravTexture.Set(0);
+                }
+                CDirect3d.Instance.SetWorld(Obj.X, Obj.Y, 0, 1, 1, 0);
+                c_pIconMesh.SetBuffer(PositionColorTexture.Size);
+                c_pIconMesh.Draw(D3D9.D3DPT_TRIANGLELIST, 0, 2);
+            }
+        }
 
         public CObject GetNewObject(string Name)
         {

@@ -98,5 +98,11 @@ namespace ZENVOBEX.Engine.Objects
 
 			pMenu.Reval();
 		}
+
+		public override void setMenu( ZENVOBEX.Engine.JMenu.CMenu pMenu )
+		{
+			this.c_fForceX = ReadTextbar( pMenu, 0, this.c_fForceX );
+			this.c_fForceY = ReadTextbar( pMenu, 1, this.c_fForceY );
+		}
 	}
 }

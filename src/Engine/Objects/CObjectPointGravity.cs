@@ -124,6 +124,13 @@ namespace ZENVOBEX.Engine.Objects
 			pMenu.Reval();
 		}
 
+		public override void setMenu( ZENVOBEX.Engine.JMenu.CMenu pMenu )
+		{
+			this.c_fForce = ReadTextbar( pMenu, 0, this.c_fForce );
+			this.c_fFalloffStart = ReadTextbar( pMenu, 1, this.c_fFalloffStart );
+			this.c_fFalloffLength = ReadTextbar( pMenu, 2, this.c_fFalloffLength );
+		}
+
 		public override CObject Duplicate()
 		{
 			return new CObjectPointGravity( this );

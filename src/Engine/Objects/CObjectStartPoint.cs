@@ -109,5 +109,12 @@ namespace ZENVOBEX.Engine.Objects
 
 			pMenu.Reval();
 		}
+
+		public override void setMenu( ZENVOBEX.Engine.JMenu.CMenu pMenu )
+		{
+			this.c_fSpeedX = ReadTextbar( pMenu, 0, this.c_fSpeedX );
+			this.c_fSpeedY = ReadTextbar( pMenu, 1, this.c_fSpeedY );
+			this.c_fSpin = ReadTextbar( pMenu, 2, this.c_fSpin );
+		}
 	}
 }

@@ -98,7 +98,7 @@ namespace ZENVOBEX.Engine.PlayLevel
 			
 
 			// Only the object named exactly "Start Point" sets the start place, speed and spin.
-			pStart = c_pObjectManager.GetByName("Start Point");
+			pStart = (CObjectStartPoint)c_pObjectManager.GetByName("Start Point");
 			if (pStart != null)
 			{
 				location = new Vector3(pStart.X, pStart.Y, 0f);

@@ -1,6 +1,5 @@
 using System;
 using ZENVOBEX.Engine.Math;
-using ZENVOBEX.Engine.Graphics;
 using ZENVOBEX.Engine.Resource;
 
 namespace ZENVOBEX.Engine.PlayLevel
