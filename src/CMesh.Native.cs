@@ -92,13 +92,19 @@ namespace ZENVOBEX
 					}
 				}
 
+				/// <summary>
+				/// Frees the buffer once, however often the mesh is released.
+				/// </summary>
 				protected override unsafe void Delete()
 				{
+					if(NOGC == null)
+						return;
 					if(c_bLocked)
 						Unlock();
 					g_pMeshes.Remove(this);
 					NOGC->pBuffer->Release();
 					Marshal.FreeHGlobal((IntPtr)NOGC);
+					NOGC = null;
 				}
 			}
 		}

@@ -27,8 +27,10 @@ namespace ZENVOBEX
 			{
 				// Whatever escapes a phase ends the program with an error code.
 				cErrorlog.Instance.Exception("The game stopped", e);
+				cErrorlog.Instance.Dispose();
 				return 1;
 			}
+			cErrorlog.Instance.Dispose();
 			return 0;
 		}
 	}

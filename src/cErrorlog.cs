@@ -16,7 +16,7 @@ namespace ZENVOBEX
 			static cErrorlog g_pInstance;
 
 			/// <summary>
-			/// Writes go through this writer; only Exception() and the constructor flush it.
+			/// Writes go through this writer; only Exception(), the constructor and Dispose flush it.
 			/// </summary>
 			private StreamWriter c_pStreamWriter;
 			private int		c_iIndent;
@@ -206,6 +206,7 @@ namespace ZENVOBEX
 
 			public void Dispose()
 			{
+				c_pStreamWriter.Flush();
 				GC.SuppressFinalize(this);
 			}
 

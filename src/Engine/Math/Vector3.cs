@@ -128,12 +128,16 @@ namespace ZENVOBEX.Engine.Math
         public float ToAngle()
         {
             // Vertical vectors are handled apart because y / x would divide by zero; straight down
-            // and the zero vector both give 0 here.
+            // gives -pi/2 and the zero vector 0 here.
             if (x == 0)
             {
                 if (y > 0)
                 {
                     return 1.5707964f;
+                }
+                else if (y < 0)
+                {
+                    return -1.5707964f;
                 }
                 else
                 {

@@ -10,6 +10,10 @@ using ZENVOBEX.Engine.Objects;
 using ZENVOBEX.Engine.Math;
 
 using ZENVOBEX.Engine.Sound;
+using ZENVOBEX.Engine.DirectX;
+using ZENVOBEX.Engine.KeyManager;
+using ZENVOBEX.Engine.MainMenuPhase;
+using ZENVOBEX.Logs;
 
 
 using Keys = System.Windows.Forms.Keys;
@@ -111,6 +115,130 @@ namespace ZENVOBEX.Engine.PlayLevel
 
 		}
 		
+		/// <summary>
+		/// Ball within this distance of a save point stores a checkpoint.
+		/// </summary>
+		private const float s_fSaveRadius = 2.0f;
+		/// <summary>
+		/// A bounce harder than this in one frame is heard.
+		/// </summary>
+		private const float s_fBounceSound = 3.0f;
+
+		public override void Load()
+		{
+			cErrorlog.Instance.StartGroup("Loading level " + c_pStartLevel);
+			c_pResourceGroup = new CResourceGroup(CResourceGroup.Instance);
+			c_pObjectManager = new CObjectManager(c_pResourceGroup);
+			c_pMeshManager.Clear();
+			c_pWorldManager = null;
+			c_pSphere = null;
+			LoadLevel();
+
+			Vector3 vStart = new Vector3(0, 0, 0);
+			if (c_pWorldManager != null)
+			{
+				// The first checkpoint is the start.
+				c_pWorldManager.Save();
+				vStart = c_pSphere.Location;
+				c_pRenderer = new CLevelRenderer(c_pResourceGroup, c_pWorldManager.WorldOutlines);
+				c_pGravitySource = new CGravitySource(c_pResourceGroup, c_pWorldManager.GetAllForces());
+			}
+			else
+				cErrorlog.Instance.Message("The level is empty.");
+			c_pSky = new CSky(c_pResourceGroup);
+			c_pBall = new CBall(c_pResourceGroup);
+			c_pGameCamera = new CGameCamera(vStart, 30.0f);
+
+			c_pSJump = new CMusic("sounds/jump.wav");
+			c_pBounce = new CMusic("sounds/bounce.wav");
+			c_pDie = new CMusic("sounds/die.wav");
+			c_pLive = new CMusic("sounds/live.wav");
+
+			c_bIsJumping = false;
+			c_iBallFade = 0;
+			c_fBallFade = 1.0f;
+			cErrorlog.Instance.EndGroup();
+		}
+
+		/// <summary>
+		/// Space jumps, Escape goes back to the main menu.
+		/// </summary>
+		public override CPhaseReturnData Run(float fTimeDiff)
+		{
+			CKeyManager pKeys = CKeyManager.Instance;
+			if (pKeys.GetKey(Keys.Escape).GoingDown)
+				return new CPhaseReturnData(CMainMenu.Instance);
+
+			if (c_pWorldManager != null)
+			{
+				// One jump a press
+				if (pKeys.GetKey(Keys.Space).Down && !c_pSphere.Frozen)
+				{
+					if (!c_bIsJumping && c_pSphere.Jump(c_pWorldManager))
+						c_pSJump.Play(false);
+					c_bIsJumping = true;
+				}
+				else
+					c_bIsJumping = false;
+
+				c_pWorldManager.Update(fTimeDiff);
+				if (c_pSphere.Bounce > s_fBounceSound)
+					c_pBounce.Play(false);
+
+				if (!c_pSphere.Dieing && c_pWorldManager.GetDistanceToSave(c_pSphere.LocationX, c_pSphere.LocationY) < s_fSaveRadius)
+					c_pWorldManager.Save();
+
+				// Dying: frozen, it fades out (stage 1), comes back at the checkpoint and fades in
+				// (stage 2).
+				if (c_pSphere.Dieing && c_iBallFade == 0)
+				{
+					c_pDie.Play(false);
+					c_pSphere.Frozen = true;
+					c_iBallFade = 1;
+				}
+				if (c_iBallFade == 1)
+				{
+					c_fBallFade -= fTimeDiff * 2.0f;
+					if (c_fBallFade <= 0.0f)
+					{
+						c_fBallFade = 0.0f;
+						c_pWorldManager.Load();
+						c_pSphere.Dieing = false;
+						c_pLive.Play(false);
+						c_iBallFade = 2;
+					}
+				}
+				else if (c_iBallFade == 2)
+				{
+					c_fBallFade += fTimeDiff * 2.0f;
+					if (c_fBallFade >= 1.0f)
+					{
+						c_fBallFade = 1.0f;
+						c_iBallFade = 0;
+						c_pSphere.Frozen = false;
+					}
+				}
+
+				c_pGameCamera.Follow(c_pSphere.Location, fTimeDiff);
+				c_pBall.Update(fTimeDiff);
+				c_pGravitySource.Update(fTimeDiff);
+			}
+			c_pSky.Update(fTimeDiff, c_pGameCamera.X, c_pGameCamera.Y);
+
+			CDirect3d.Instance.BeginFrame(0x00000000);
+			c_pSky.Render();
+			c_pGameCamera.SetView();
+			if (c_pWorldManager != null)
+			{
+				c_pRenderer.Render();
+				c_pMeshManager.Render();
+				c_pBall.Render(c_pSphere.Location, c_pSphere.Rotation, c_pSphere.Spin, c_fBallFade);
+				c_pGravitySource.Render();
+			}
+			CDirect3d.Instance.EndFrame();
+			return new CPhaseReturnData(this);
+		}
+
 		public override void Restore()
 		{
 
@@ -119,6 +247,10 @@ namespace ZENVOBEX.Engine.PlayLevel
 		public override void Unload()
 		{
 			c_pResourceGroup.Release();
+			c_pSJump.Release();
+			c_pBounce.Release();
+			c_pDie.Release();
+			c_pLive.Release();
 		}
 
 		public string StartLevel
