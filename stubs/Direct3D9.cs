@@ -2,8 +2,9 @@
 // index buffers, checks calls as a real device does (a draw outside BeginScene/EndScene or past the
 // end of the bound buffers, a second Lock, an Unlock without Lock), records the draw calls of each
 // presented frame, and on Present fills the window with the frame's clear colour: it draws
-// nothing else. The device is lost while its window is minimised, reports D3DERR_DEVICENOTRESET
-// once the window is back, and Reset then clears the contents of D3DPOOL_DEFAULT buffers.
+// nothing else. The device is lost while its window is minimised or hidden (without a window
+// manager, as under Xvfb, a window cannot be minimised), reports D3DERR_DEVICENOTRESET once the
+// window is back, and Reset then clears the contents of D3DPOOL_DEFAULT buffers.
 // Setting the environment variable D3D_FRAME_LOG to a file name writes each presented frame's
 // record to that file.
 using System;
@@ -59,13 +60,13 @@ public unsafe struct D3DPRESENT_PARAMETERS
 public class D3DDRAW
 {
 	public bool Indexed;
-	public int PrimitiveType, PrimitiveCount;
+	public int PrimitiveType, StartVertex, PrimitiveCount;
 	public string Texture;
 	public D3DXMATRIX World;
 
 	public override string ToString()
 	{
-		return (Indexed ? "DrawIndexedPrimitive" : "DrawPrimitive") + " type " + PrimitiveType + " count " + PrimitiveCount
+		return (Indexed ? "DrawIndexedPrimitive" : "DrawPrimitive") + " type " + PrimitiveType + " from " + StartVertex + " count " + PrimitiveCount
 			+ " texture " + (Texture ?? "-") + " at " + World._41 + " " + World._42 + " " + World._43;
 	}
 }
@@ -108,7 +109,7 @@ class D3DDevice
 
 	public bool Minimised
 	{
-		get { Form pForm = Window as Form; return pForm != null && pForm.WindowState == FormWindowState.Minimized; }
+		get { Form pForm = Window as Form; return !Window.Visible || (pForm != null && pForm.WindowState == FormWindowState.Minimized); }
 	}
 
 	public static int VertexCount(int iType, uint iCount)
@@ -123,11 +124,11 @@ class D3DDevice
 		}
 	}
 
-	public int Record(bool bIndexed, int iType, uint iCount)
+	public int Record(bool bIndexed, int iType, uint iStart, uint iCount)
 	{
 		D3DXMATRIX mWorld;
 		Transforms.TryGetValue(D3D9.D3DTS_WORLD, out mWorld);
-		Frame.Add(new D3DDRAW { Indexed = bIndexed, PrimitiveType = iType, PrimitiveCount = (int)iCount, Texture = Texture == null ? null : Texture.File, World = mWorld });
+		Frame.Add(new D3DDRAW { Indexed = bIndexed, PrimitiveType = iType, StartVertex = (int)iStart, PrimitiveCount = (int)iCount, Texture = Texture == null ? null : Texture.File, World = mWorld });
 		return D3D9.D3D_OK;
 	}
 }
@@ -268,7 +269,7 @@ public unsafe struct IDirect3DDevice9
 		if(!pDevice.InScene || pDevice.Stream == null || PrimitiveCount == 0 || pDevice.Stride == 0
 			|| (StartVertex + D3DDevice.VertexCount(PrimitiveType, PrimitiveCount)) * pDevice.Stride > pDevice.Stream.Length)
 			return D3D9.D3DERR_INVALIDCALL;
-		return pDevice.Record(false, PrimitiveType, PrimitiveCount);
+		return pDevice.Record(false, PrimitiveType, StartVertex, PrimitiveCount);
 	}
 
 	public int DrawIndexedPrimitive(int PrimitiveType, int BaseVertexIndex, uint MinVertexIndex, uint NumVertices, uint StartIndex, uint PrimitiveCount)
@@ -278,7 +279,7 @@ public unsafe struct IDirect3DDevice9
 			|| (StartIndex + D3DDevice.VertexCount(PrimitiveType, PrimitiveCount)) * 2 > pDevice.Indices.Length
 			|| (BaseVertexIndex + MinVertexIndex + NumVertices) * pDevice.Stride > pDevice.Stream.Length)
 			return D3D9.D3DERR_INVALIDCALL;
-		return pDevice.Record(true, PrimitiveType, PrimitiveCount);
+		return pDevice.Record(true, PrimitiveType, StartIndex, PrimitiveCount);
 	}
 
 	public int CreateVertexBuffer(uint Length, uint Usage, uint FVF, int Pool, IDirect3DVertexBuffer9** ppVertexBuffer, void* pSharedHandle)
