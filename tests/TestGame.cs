@@ -106,7 +106,8 @@ static unsafe class TestGame
 	/// </summary>
 	public static void MoveTo(float fX, float fY)
 	{
-		Raise("OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)s_fPointerX, (int)s_fPointerY, 0));
+		Raise("OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)System.Math.Round(s_fPointerX), (int)System.Math.Round(s_fPointerY), 0));
+		Frames(1);
 		s_fPointerX += (fX - Engine.MouseManager.MouseX) * 300;
 		s_fPointerY -= (fY - Engine.MouseManager.MouseY) * 300;
 		Raise("OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, (int)System.Math.Round(s_fPointerX), (int)System.Math.Round(s_fPointerY), 0));
