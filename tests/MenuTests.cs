@@ -202,7 +202,6 @@ public unsafe class MenuTests
 			Press(Keys.Back);
 			Press(Keys.Delete);
 			Assert.Equal("abX", pBar.Value);
-			Press(Keys.Home);
 			Press(Keys.Left);
 			Press(Keys.Left);
 			Press(Keys.Left);

@@ -69,6 +69,12 @@ static unsafe class TestGame
 			Environment.CurrentDirectory = Folder;
 			cErrorlog.CreateInstance("errorlog.txt", "Tests");
 			CEngine.CreateInstance(null, new int[] { 800, 600 }, true).GamePhase = CMainMenu.Instance;
+			// The window's first real pointer events, before the tests' own
+			for (int n = 0; n < 20; n++)
+			{
+				Thread.Sleep(10);
+				CEngine.Instance.Frame();
+			}
 			while (true)
 				s_pWork.Take()();
 		});
