@@ -29,15 +29,14 @@ public static class D3D9
 	public const int D3DSWAPEFFECT_DISCARD = 1;
 	public const int D3DPOOL_DEFAULT = 0, D3DPOOL_MANAGED = 1;
 	public const uint D3DUSAGE_WRITEONLY = 0x8, D3DUSAGE_DYNAMIC = 0x200;
-	public const uint D3DLOCK_DISCARD = 0x2000;
 	public const uint D3DCLEAR_TARGET = 1, D3DCLEAR_ZBUFFER = 2;
 	public const uint D3DFVF_XYZ = 0x002, D3DFVF_DIFFUSE = 0x040, D3DFVF_TEX1 = 0x100;
-	public const int D3DPT_POINTLIST = 1, D3DPT_LINELIST = 2, D3DPT_LINESTRIP = 3, D3DPT_TRIANGLELIST = 4, D3DPT_TRIANGLESTRIP = 5, D3DPT_TRIANGLEFAN = 6;
+	public const int D3DPT_POINTLIST = 1, D3DPT_LINELIST = 2, D3DPT_LINESTRIP = 3, D3DPT_TRIANGLELIST = 4;
 	public const int D3DTS_VIEW = 2, D3DTS_PROJECTION = 3, D3DTS_WORLD = 256;
-	public const int D3DRS_ZENABLE = 7, D3DRS_SRCBLEND = 19, D3DRS_DESTBLEND = 20, D3DRS_CULLMODE = 22, D3DRS_ALPHABLENDENABLE = 27, D3DRS_LIGHTING = 137, D3DRS_TEXTUREFACTOR = 60;
+	public const int D3DRS_ZENABLE = 7, D3DRS_SRCBLEND = 19, D3DRS_DESTBLEND = 20, D3DRS_CULLMODE = 22, D3DRS_ALPHABLENDENABLE = 27, D3DRS_LIGHTING = 137;
 	public const uint D3DBLEND_SRCALPHA = 5, D3DBLEND_INVSRCALPHA = 6, D3DCULL_NONE = 1;
-	public const int D3DTSS_COLOROP = 1, D3DTSS_COLORARG1 = 2, D3DTSS_COLORARG2 = 3, D3DTSS_ALPHAOP = 4, D3DTSS_ALPHAARG1 = 5, D3DTSS_ALPHAARG2 = 6;
-	public const uint D3DTOP_MODULATE = 4, D3DTA_DIFFUSE = 0, D3DTA_TEXTURE = 2, D3DTA_TFACTOR = 3;
+	public const int D3DTSS_COLOROP = 1, D3DTSS_ALPHAOP = 4;
+	public const uint D3DTOP_MODULATE = 4;
 }
 
 public struct D3DXMATRIX
@@ -96,7 +95,6 @@ class D3DDevice
 	public uint ClearColour;
 	public List<D3DDRAW> Frame = new List<D3DDRAW>(), LastFrame = new List<D3DDRAW>();
 	public Dictionary<int, D3DXMATRIX> Transforms = new Dictionary<int, D3DXMATRIX>();
-	public Dictionary<int, uint> RenderStates = new Dictionary<int, uint>();
 	public D3DBuffer Stream, Indices;
 	public uint Stride;
 	public D3DTexture Texture;
@@ -120,7 +118,7 @@ class D3DDevice
 			case D3D9.D3DPT_LINELIST: return (int)iCount * 2;
 			case D3D9.D3DPT_LINESTRIP: return (int)iCount + 1;
 			case D3D9.D3DPT_TRIANGLELIST: return (int)iCount * 3;
-			default: return (int)iCount + 2;
+			default: return (int)iCount + 2; // strips and fans
 		}
 	}
 
@@ -221,7 +219,6 @@ public unsafe struct IDirect3DDevice9
 
 	public int SetRenderState(int State, uint Value)
 	{
-		Device.RenderStates[State] = Value;
 		return D3D9.D3D_OK;
 	}
 

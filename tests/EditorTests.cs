@@ -186,7 +186,7 @@ public class EditorTests
 		});
 	}
 
-	static BinaryReader Reader(params float[] pValues)
+	internal static BinaryReader Reader(params float[] pValues)
 	{
 		MemoryStream pStream = new MemoryStream();
 		BinaryWriter pWriter = new BinaryWriter(pStream);

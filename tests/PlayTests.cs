@@ -10,16 +10,6 @@ using ZENVOBEX.Engine.PlayLevel;
 
 public class PlayTests
 {
-	static BinaryReader Reader(params float[] pValues)
-	{
-		MemoryStream pStream = new MemoryStream();
-		BinaryWriter pWriter = new BinaryWriter(pStream);
-		foreach (float fValue in pValues)
-			pWriter.Write(fValue);
-		pStream.Position = 0;
-		return new BinaryReader(pStream);
-	}
-
 	static COutline Box(float fLeft, float fBottom, float fRight, float fTop, byte iFlag = 0)
 	{
 		COutline pOutline = new COutline(0, 0, new CPoint(fLeft, fBottom));
@@ -44,7 +34,7 @@ public class PlayTests
 			pOutline.WriteToFile(pWriter);
 		pStream.Position = 0;
 		CWorldManager pWorld = new CWorldManager(new BinaryReader(pStream));
-		pWorld.SetForces(new CObjectForce[] { new CObjectOmniGravity(Reader(0, 0, 0, fGravity)) });
+		pWorld.SetForces(new CObjectForce[] { new CObjectOmniGravity(EditorTests.Reader(0, 0, 0, fGravity)) });
 		pWorld.SetSaves(new CObject[0]);
 		pWorld.SetDynamicObject(0, pBall);
 		return pWorld;
@@ -88,7 +78,7 @@ public class PlayTests
 	[Fact]
 	public void PointGravityWithFalloffPullsLessAtTheEndOfItsBand()
 	{
-		CObjectPointGravity pGravity = new CObjectPointGravity(Reader(0, 0, -10, 5, 5));
+		CObjectPointGravity pGravity = new CObjectPointGravity(EditorTests.Reader(0, 0, -10, 5, 5));
 		Assert.True(pGravity.getForce(9.5f, 0).Normal < pGravity.getForce(5.5f, 0).Normal);
 		Assert.True(pGravity.getForce(5.5f, 0).x < 0);
 		Assert.Equal(0, pGravity.getForce(10.5f, 0).Normal);
@@ -102,7 +92,7 @@ public class PlayTests
 		EditorTests.OpenEditor(pName);
 		((COutlineManager)TestGame.Field(CEditor.Instance, "c_pOutlineManager")).AddOutline(pGround);
 		CObjectManager pObjects = (CObjectManager)TestGame.Field(CEditor.Instance, "c_pObjectManager");
-		((ArrayList)TestGame.Field(pObjects, "c_pObjects")).Add(new CObjectOmniGravity(Reader(0, 0, 0, -9.8f)));
+		((ArrayList)TestGame.Field(pObjects, "c_pObjects")).Add(new CObjectOmniGravity(EditorTests.Reader(0, 0, 0, -9.8f)));
 		if (pStart.Length > 0)
 			pObjects.GetNewObject("Start Point").Place(pStart[0], pStart[1]);
 		TestGame.ClickItem((ZENVOBEX.Engine.JMenu.CMenu)TestGame.Field(CEditor.Instance, "c_pTopMenu"), "Save");
