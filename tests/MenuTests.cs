@@ -186,7 +186,7 @@ public unsafe class MenuTests
 			{
 				TestGame.Raise("OnKeyDown", new KeyEventArgs(eKey));
 				TestGame.Frames(1);
-				bool bGoesOn = pEdit.Update();
+				bool bGoesOn = pEdit.Update(0, null);
 				TestGame.Raise("OnKeyUp", new KeyEventArgs(eKey));
 				TestGame.Frames(1);
 				return bGoesOn;
@@ -196,7 +196,7 @@ public unsafe class MenuTests
 			TestGame.Raise("OnKeyPress", new KeyPressEventArgs('X'));
 			TestGame.Raise("OnKeyPress", new KeyPressEventArgs('Y'));
 			TestGame.Frames(1);
-			pEdit.Update();
+			pEdit.Update(0, null);
 			Assert.Equal("abXYc", pBar.RealValue.ToString());
 			Assert.Equal(4, pBar.Caret);
 			Press(Keys.Back);

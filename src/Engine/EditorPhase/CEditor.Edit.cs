@@ -128,7 +128,7 @@ namespace ZENVOBEX.Engine.EditorPhase
 			// Menus first: a click a menu takes is not an edit.
 			int iClick = c_pMouseManager.LeftButton;
 			CMenuReturnValue pReturn = c_pMenus.Update(iClick, c_pMouseManager.MouseX, c_pMouseManager.MouseY);
-			if (c_pEditString != null && (!c_pEditString.Update() || (iClick == 3 && (pReturn == null || pReturn.Item != c_pEditString.Textbar))))
+			if (c_pEditString != null && !c_pEditString.Update(iClick, pReturn))
 				EndTyping();
 			if (pReturn != null && pReturn.Item is CMenuTextbar && c_pEditString == null)
 			{

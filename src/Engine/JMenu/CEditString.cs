@@ -26,10 +26,11 @@ namespace ZENVOBEX.Engine.JMenu
 		}
 
 		/// <summary>
-		/// Takes this frame's typed characters and editing keys; returns false once Enter has
-		/// ended the typing.
+		/// Takes this frame's typed characters and editing keys; returns false once Enter, or a
+		/// click (MouseClick 3) that the menus did not give back for this textbar, has ended the
+		/// typing.
 		/// </summary>
-		public bool Update()
+		public bool Update(int MouseClick, CMenuReturnValue MenuReturn)
 		{
 			CKeyManager Keyboard = CKeyManager.Instance;
 
@@ -57,7 +58,7 @@ namespace ZENVOBEX.Engine.JMenu
 			}
 			c_pTextbar.Caret = c_iEditPosition;
 
-			if (Keyboard.GetKey(Keys.Enter).GoingDown)
+			if (Keyboard.GetKey(Keys.Enter).GoingDown || (MouseClick == 3 && (MenuReturn == null || MenuReturn.Item != c_pTextbar)))
 			{
 				End();
 				return false;
@@ -71,11 +72,6 @@ namespace ZENVOBEX.Engine.JMenu
 		public void End()
 		{
 			c_pTextbar.Caret = -1;
-		}
-
-		public CMenuTextbar Textbar
-		{
-			get { return c_pTextbar; }
 		}
 	}
 }

@@ -132,11 +132,8 @@ namespace ZENVOBEX.Engine.MainMenuPhase
 			CMenuReturnValue pReturn = c_pMenus.Update(iClick, c_pMouseManager.MouseX, c_pMouseManager.MouseY);
 
 			// Enter or a click elsewhere ends the typing.
-			if(c_pEditString != null && (!c_pEditString.Update() || (iClick == 3 && (pReturn == null || pReturn.Item != c_pEditString.Textbar))))
-			{
-				c_pEditString.End();
+			if(c_pEditString != null && !c_pEditString.Update(iClick, pReturn))
 				c_pEditString = null;
-			}
 
 			if(pReturn != null && pReturn.Item is CMenuTextbar && c_pEditString == null)
 				c_pEditString = new CEditString((CMenuTextbar)pReturn.Item);
