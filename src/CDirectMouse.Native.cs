@@ -70,13 +70,9 @@ namespace ZENVOBEX
 								c_iY += (int)pData[n].dwData;
 								break;
 							case DInput.DIMOFS_BUTTON0:
-								if(c_bSwapMouseButtons)
-									c_iRMouseButton = NextState(c_iRMouseButton, bDown);
-								else
-									c_iLMouseButton = NextState(c_iLMouseButton, bDown);
-								break;
 							case DInput.DIMOFS_BUTTON1:
-								if(c_bSwapMouseButtons)
+								// Button 0 is the left one unless the system swaps them.
+								if((pData[n].dwOfs == DInput.DIMOFS_BUTTON0) != c_bSwapMouseButtons)
 									c_iLMouseButton = NextState(c_iLMouseButton, bDown);
 								else
 									c_iRMouseButton = NextState(c_iRMouseButton, bDown);

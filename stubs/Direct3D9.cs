@@ -90,6 +90,7 @@ public unsafe struct IDirect3D9
 
 class D3DDevice
 {
+	public static readonly string FrameLog = Environment.GetEnvironmentVariable("D3D_FRAME_LOG");
 	public Control Window;
 	public bool Lost, InScene;
 	public uint ClearColour;
@@ -205,9 +206,8 @@ public unsafe struct IDirect3DDevice9
 		pDevice.Frame = new List<D3DDRAW>();
 		using(System.Drawing.Graphics pGraphics = pDevice.Window.CreateGraphics())
 			pGraphics.Clear(System.Drawing.Color.FromArgb((int)(pDevice.ClearColour | 0xFF000000)));
-		string pLog = Environment.GetEnvironmentVariable("D3D_FRAME_LOG");
-		if(!string.IsNullOrEmpty(pLog))
-			File.WriteAllLines(pLog, pDevice.LastFrame.ConvertAll(d => d.ToString()));
+		if(!string.IsNullOrEmpty(D3DDevice.FrameLog))
+			File.WriteAllLines(D3DDevice.FrameLog, pDevice.LastFrame.ConvertAll(d => d.ToString()));
 		return D3D9.D3D_OK;
 	}
 
