@@ -176,6 +176,29 @@ public unsafe class MenuTests
 	}
 
 	[Fact]
+	public void LevelAddedBetweenTwoLoadsCanBeChosenAndEdited()
+	{
+		TestGame.Run(() =>
+		{
+			TestGame.Engine.GamePhase = CMainMenu.Instance;
+			TestGame.ClickItem(Menu("c_pMainMenu"), "Run level editor");
+			float fEditTop = Menu("c_pEditorMenu").GetItem(4).Bounds.Y;
+			File.WriteAllBytes("levels/Added", new byte[0]);
+			TestGame.Engine.GamePhase = CMainMenu.Instance;
+			CMenuFolderIndex pList = (CMenuFolderIndex)TestGame.Field(CMainMenu.Instance, "c_pList1");
+			TestGame.ClickItem(Menu("c_pMainMenu"), "Run level editor");
+
+			// As the menu lays itself out, before the helpers below lay it out again
+			Assert.Equal(fEditTop - (float)TestGame.Field(Menu("c_pEditorMenu"), "c_fScale"), Menu("c_pEditorMenu").GetItem(4).Bounds.Y, 4);
+			TestGame.ClickItem(Menu("c_pEditorMenu"), "list", System.Array.IndexOf(pList.Files, "Added"));
+			TestGame.ClickItem(Menu("c_pEditorMenu"), "Edit");
+			Assert.Same(CEditor.Instance, Phase);
+			Assert.Equal("Added", TestGame.Field(CEditor.Instance, "c_pEditLevel"));
+			TestGame.Engine.GamePhase = CMainMenu.Instance;
+		});
+	}
+
+	[Fact]
 	public void EditStringInsertsAndDeletesAtTheCaretOfTheLiveValue()
 	{
 		TestGame.Run(() =>

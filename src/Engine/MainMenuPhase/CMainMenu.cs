@@ -109,7 +109,8 @@ namespace ZENVOBEX.Engine.MainMenuPhase
 		CCursor c_pCursor;
 
 		/// <summary>
-		/// The mouse over the menus' screen space, the cursor, and the level lists read again.
+		/// The mouse over the menus' screen space, the cursor, and the level lists read again and
+		/// their menus laid out for them.
 		/// </summary>
 		public override void Load()
 		{
@@ -122,6 +123,8 @@ namespace ZENVOBEX.Engine.MainMenuPhase
 			c_pCursor = new CCursor(c_pResourceGroup);
 			c_pList1.RefreshFiles();
 			c_pList2.RefreshFiles();
+			c_pEditorMenu.Reval();
+			c_pPlayMenu.Reval();
 			c_pMenus.MakeOnly(c_pMainMenu);
 		}
 
