@@ -186,6 +186,28 @@ public class EditorTests
 		});
 	}
 
+	[Fact]
+	public void PropertyTypingEndedByAClickOnTheLevelIsKept()
+	{
+		TestGame.Run(() =>
+		{
+			OpenEditor("Clicked");
+			TestGame.ClickItem(EditorMenu("c_pTopMenu"), "Objects and props");
+			TestGame.ClickItem(EditorMenu("c_pObjectEdit"), "New object");
+			TestGame.ClickItem(EditorMenu("c_pCreateObject"), "list", 2);
+			TestGame.ClickItem(EditorMenu("c_pCreateObject"), "Create");
+			ClickLevel(0, 4);
+			CObjectOmniGravity pObject = (CObjectOmniGravity)Editor("c_pEditObject");
+			TestGame.ClickItem(EditorMenu("c_pProperties"), "Force X");
+			TestGame.Key(Keys.Back);
+			TestGame.Type("7");
+			ClickLevel(0, -8);
+
+			Assert.Equal(7f, pObject.ForceX);
+			TestGame.Engine.GamePhase = CMainMenu.Instance;
+		});
+	}
+
 	internal static BinaryReader Reader(params float[] pValues)
 	{
 		MemoryStream pStream = new MemoryStream();

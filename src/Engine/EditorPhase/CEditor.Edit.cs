@@ -232,6 +232,10 @@ namespace ZENVOBEX.Engine.EditorPhase
 				return;
 			}
 
+			// The press ends typing before the Up edge would, so the typed values go back into
+			// the object that was chosen.
+			if (c_pEditString != null)
+				EndTyping();
 			c_pEditObject = null;
 			c_pEditMesh = null;
 			if (c_iFlagMode == 1)
