@@ -70,6 +70,9 @@ public class EditorTests
 
 			Assert.Equal(new[] { 1, 4, 6 }, new[] { OutlineList.Count, pOutline.Count, pOutline.TriCount });
 			Assert.False(pOutline.NeedUpdate);
+			// Its position is the centre of the points
+			Assert.InRange(pOutline.X, 1.9f, 2.1f);
+			Assert.InRange(pOutline.Y, 1.9f, 2.1f);
 			for (int i = 0; i < 4; i++)
 			{
 				// Each point stays where it was clicked, its inset a quarter further in.

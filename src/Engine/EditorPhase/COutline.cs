@@ -185,8 +185,8 @@ namespace ZENVOBEX.Engine.EditorPhase
 			{
 				pPoint = (CPoint)c_pPoints[i];
 
-				AX += pPoint.X - c_fX;
-				AY += pPoint.Y - c_fY;
+				AX += pPoint.X;
+				AY += pPoint.Y;
 			}
 
 			AX = AX / c_pPoints.Count;
