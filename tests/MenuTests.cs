@@ -199,6 +199,36 @@ public unsafe class MenuTests
 	}
 
 	[Fact]
+	public void LastLevelOfALongListCanBeScrolledToAndEdited()
+	{
+		TestGame.Run(() =>
+		{
+			for (int n = 0; n < 20; n++)
+				File.WriteAllBytes("levels/Long" + n, new byte[0]);
+			TestGame.Engine.GamePhase = CMainMenu.Instance;
+			CMenu pMenu = Menu("c_pEditorMenu");
+			CMenuFolderIndex pList = (CMenuFolderIndex)TestGame.Field(CMainMenu.Instance, "c_pList1");
+			TestGame.ClickItem(Menu("c_pMainMenu"), "Run level editor");
+			float fScale = (float)TestGame.Field(pMenu, "c_fScale");
+			for (int n = 0; n < pList.Files.Length; n++)
+				TestGame.Click((float)TestGame.Field(pMenu, "c_fX") + pList.Bounds.Right - fScale / 2, (float)TestGame.Field(pMenu, "c_fY") + pList.Bounds.Y - fScale * 1.5f);
+			string pLast = pList.Files[pList.Files.Length - 1];
+			TestGame.ClickItem(pMenu, "list", pList.MaxListed - 1);
+			TestGame.ClickItem(pMenu, "Edit");
+
+			Assert.Same(CEditor.Instance, Phase);
+			Assert.Equal(pLast, TestGame.Field(CEditor.Instance, "c_pEditLevel"));
+
+			// Back with fewer levels than the list was scrolled past
+			for (int n = 0; n < 20; n++)
+				File.Delete("levels/Long" + n);
+			TestGame.Engine.GamePhase = CMainMenu.Instance;
+			TestGame.ClickItem(Menu("c_pMainMenu"), "Run level editor");
+			Assert.True(pMenu.Visible);
+		});
+	}
+
+	[Fact]
 	public void EditStringInsertsAndDeletesAtTheCaretOfTheLiveValue()
 	{
 		TestGame.Run(() =>

@@ -348,9 +348,9 @@ namespace ZENVOBEX.Engine.JMenu
 
             set
             {
-                // Clamps to 0..Length-MaxListed-1. Example: 12 files, 10 shown gives a max scroll
-                // of 1.
-                c_iScroll = (int)value < c_pFiles.Length - c_iMaxListed - 1 ? (int)value : c_pFiles.Length - c_iMaxListed - 1;
+                // Clamps to 0..Length-MaxListed, so the last rows show the last files. Example: 12
+                // files, 10 shown gives a max scroll of 2.
+                c_iScroll = (int)value < c_pFiles.Length - c_iMaxListed ? (int)value : c_pFiles.Length - c_iMaxListed;
                 c_iScroll = 0 > c_iScroll ? 0 : c_iScroll;
             }
 
@@ -430,6 +430,10 @@ namespace ZENVOBEX.Engine.JMenu
             // Throws if the folder does not exist; names only, in the order GetFiles returns them.
             fi = di.GetFiles();
             c_pFiles = new string[fi.Length];
+            // Scroll and selection are reset, as the Files setter does, since old indices may not
+            // fit the new list.
+            c_iScroll = 0;
+            c_iSelected = 0;
 
             //Get File Infos
             ie = fi.GetEnumerator();

@@ -56,7 +56,7 @@ namespace ZENVOBEX.Engine.MainMenuPhase
 			// buttons opens them.
 			c_pMainMenu.Visible = true;
 
-			c_pEditorMenu = new CMenu(c_pResourceGroup,"Select level to edit",-.5F, -.6F, 1F,1.2F,.07F);
+			c_pEditorMenu = new CMenu(c_pResourceGroup,"Select level to edit",-.5F, -.8F, 1F,1.6F,.07F);
             c_pEditorMenu.AddItem(new CMenuButton( "New Level", new CMenuReturnValue("New")));
 			c_pEditorMenu.AddItem(new CMenuItemGeneric(1));
 			// Lists the contents of the "levels" folder. The second argument is passed as it
@@ -67,7 +67,7 @@ namespace ZENVOBEX.Engine.MainMenuPhase
 			c_pEditorMenu.AddItem(new CMenuButton("Edit",new CMenuReturnValue( "ChooseEdit")));
 			c_pEditorMenu.Stall = true;
 
-			c_pPlayMenu = new CMenu(c_pResourceGroup,"Select level to play",-.5F, -.6F, 1F,1.2F,.07F);
+			c_pPlayMenu = new CMenu(c_pResourceGroup,"Select level to play",-.5F, -.8F, 1F,1.6F,.07F);
 			c_pPlayMenu.AddItem(new CMenuItemGeneric(1));
 			// This is a second index of the same "levels" folder, separate from c_pList1, so each
 			// menu keeps its own selection.
