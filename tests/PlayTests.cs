@@ -82,6 +82,8 @@ public class PlayTests
 		Assert.True(pGravity.getForce(9.5f, 0).Normal < pGravity.getForce(5.5f, 0).Normal);
 		Assert.True(pGravity.getForce(5.5f, 0).x < 0);
 		Assert.Equal(0, pGravity.getForce(10.5f, 0).Normal);
+		// Force inside the start, and a tenth less a tenth of the way into the band
+		Assert.Equal(new[] { -10f, -9f }, new[] { pGravity.getForce(2, 0).x, pGravity.getForce(5.5f, 0).x });
 	}
 
 	/// <summary>

@@ -89,11 +89,12 @@ namespace ZENVOBEX.Engine.Objects
 			// negative one pulls in.
 			Vector3 pDirection = new Vector3( x - this.c_fX, y - this.c_fY, 0.0f );
 			
-			// With a falloff the direction is not normalised, so the result also grows with
-			// distance inside the falloff range.
+			// With a falloff the direction is also scaled to unit length once the distance is
+			// known, so strength is Force inside the start and fades over the band.
 			if ( this.c_fFalloffStart > 0.0f )
 			{
 				float fDistance = pDirection.Normal;
+				pDirection.Normal = 1.0f;
 				if ( fDistance < this.c_fFalloffStart ) return this.c_fForce * pDirection;
 				if ( fDistance > this.c_fFalloffStart + this.c_fFalloffLength ) return new Vector3( 0.0f, 0.0f, 0.0f );
 				// Linear fade over the falloff band: start 10, length 5, distance 12 gives (1 -
