@@ -135,6 +135,13 @@ public class EngineTests
 			Assert.True(vFirst.GoingDown && vFirst.Down);
 			Assert.True(!vSecond.GoingDown && vSecond.Down);
 			Assert.True(vReleased.GoingUp && !vReleased.Down);
+
+			// A code in the upper half of the chart
+			TestGame.Raise("OnKeyDown", new KeyEventArgs(Keys.OemPeriod));
+			TestGame.Frames(1);
+			Assert.True(CKeyManager.Instance.GetKey(Keys.OemPeriod).GoingDown);
+			TestGame.Raise("OnKeyUp", new KeyEventArgs(Keys.OemPeriod));
+			TestGame.Frames(1);
 		});
 	}
 

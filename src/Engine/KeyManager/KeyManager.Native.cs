@@ -46,7 +46,7 @@ namespace ZENVOBEX.Engine.KeyManager
 
 		public SKeyState GetKey(Keys eKey)
 		{
-			return GetKey((SByte)eKey);
+			return GetKey((Byte)eKey);
 		}
 
 		/// <summary>

@@ -62,12 +62,12 @@ namespace ZENVOBEX.Engine.KeyManager // The Key Manager!
 		#endregion
 
 		/// <summary>
-		/// That is 239 slots. GetKey indexes with an SByte, so negative numbers throw.
+		/// That is 239 slots. GetKey indexes with a Byte, so codes above 238 throw.
 		/// </summary>
 		SKeyState[] c_sChart = new SKeyState[(210+28+1)]; // 210 is 'number of keys + 1'
 		int c_iKeyPressed; 
 
-		public SKeyState GetKey(SByte cNumber)
+		public SKeyState GetKey(Byte cNumber)
 		{
 			SKeyState sTemporary = c_sChart[cNumber];	// get the value
 			return sTemporary;	// return the value
