@@ -16,7 +16,7 @@ namespace ZENVOBEX
 			static cErrorlog g_pInstance;
 
 			/// <summary>
-			/// Writes go through this writer; only Exception(), the constructor and Dispose flush it.
+			/// Writes go through this writer; only Exception() and the constructor flush it, and Dispose closes it.
 			/// </summary>
 			private StreamWriter c_pStreamWriter;
 			private int		c_iIndent;
@@ -206,7 +206,7 @@ namespace ZENVOBEX
 
 			public void Dispose()
 			{
-				c_pStreamWriter.Flush();
+				c_pStreamWriter.Close();
 				GC.SuppressFinalize(this);
 			}
 
