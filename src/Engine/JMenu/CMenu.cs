@@ -245,7 +245,7 @@ namespace ZENVOBEX.Engine.JMenu
                     //Textbar
                     case 2:
                         {
-                            item.Bounds = new System.Drawing.RectangleF(x + sw * 0.35f, y, iw, -c_fScale);
+                            item.Bounds = new System.Drawing.RectangleF(x + sw * 0.35f, y, iw - sw * 0.35f, -c_fScale);
                             y -= (c_fScale + c_fBorder);
                             break;
                         }
